@@ -203,7 +203,7 @@ public class JobTests {
 
 	[Fact]
 	public void DeadPlayerNeitherMovesJumpsNorIsShotAt() {
-		Load(Ahead);
+		Load(Level("1|1|1", "3|0|2"));
 		Run(40);
 		Assert.Equal("fire hit dead", Sounds);
 		Assert.Equal("die", Player.anims.playing);
@@ -215,12 +215,14 @@ public class JobTests {
 
 	[Fact]
 	public void PushedBlockTakesItsNewTileAndFallsIntoAHole() {
-		Load(Level("1110|0000|0000|0000|0000|0001", "3100|0000|0000|0000|0000|0002"));
+		Load(Level("11011|00000|00000|00000|00000|00001", "31000|00000|00000|00000|00000|00002"));
 		RunUntil(() => { Run(1, 1); return Taken(2, 0); });
 		Assert.False(Taken(1, 0));
 		RunUntil(() => { Run(1, 1); return All("Block")[0].transform.position.y < 1; });
+		Run(1);
 		RunUntil(() => All("Block").Length == 0);
-		Assert.False(Taken(3, 0));
+		Assert.False(Taken(2, 0));
+		Assert.False(Player.IsDead());
 	}
 
 	[Fact]
