@@ -84,6 +84,7 @@ public class JobTests {
 		map.SetTileAt(new LevelMap.Coord(-1, 0), 0, 5);
 		map.SetTileAt(new LevelMap.Coord(3, 0), 0, 5);
 		Assert.Equal(0, map.GetTileAt(new LevelMap.Coord(-1, 0), 0));
+		Assert.Equal(1, map.GetTileAt(new LevelMap.Coord(0, 1), 0));
 		Assert.Equal(0, map.GetTileAt(new LevelMap.Coord(0, 2), 0));
 		Assert.Equal(0, map.GetTileAt(new LevelMap.Coord(0, 0), 3));
 		Assert.False(map.IsEmptyTile(new LevelMap.Coord(1, 0)));
