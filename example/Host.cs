@@ -93,8 +93,6 @@ public static class Host {
 			});
 		}
 		Application.LoadLevel(0);
-		AudioSource.played.Clear();
-		Input.axes.Clear();
 	}
 
 	static string Show(string tag, Func<GameObject, string> line) {

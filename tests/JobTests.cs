@@ -16,6 +16,8 @@ public class JobTests {
 
 	static void Load(params string[] levels) {
 		Scene.objects.Clear();
+		AudioSource.played.Clear();
+		Input.axes.Clear();
 		Host.Load(levels);
 		Scene.Frame();
 		Scene.Frame();
