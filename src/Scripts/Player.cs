@@ -61,7 +61,7 @@ public class Player : UnityEngine.MonoBehaviour {
 
         if (moveDir.magnitude > 0.1f)
         {
-            float angle = 180 / (float)System.Math.PI * UnityEngine.Mathf.Atan2(moveDir.x, moveDir.z);
+            float angle = UnityEngine.Mathf.Rad2Deg * UnityEngine.Mathf.Atan2(moveDir.x, moveDir.z);
             transform.rotation = UnityEngine.Quaternion.Slerp(transform.rotation, UnityEngine.Quaternion.Euler(new UnityEngine.Vector3(0, angle, 0)), rotAccel);
         }
 

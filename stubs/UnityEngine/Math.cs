@@ -73,6 +73,7 @@ namespace UnityEngine {
 	}
 
 	public static class Mathf {
+		public const float Rad2Deg = 180 / (float)System.Math.PI;
 		public static float Max(float a, float b) { return System.Math.Max(a, b); }
 		public static float Min(float a, float b) { return System.Math.Min(a, b); }
 		public static float Abs(float f) { return System.Math.Abs(f); }
